@@ -1,0 +1,8 @@
+/// <summary>
+/// Screen orientation choice.
+/// </summary>
+public enum Orientation
+{
+    Portrait,
+    Landscape
+}
