@@ -355,16 +355,16 @@ public class ItemUpgrade : UnityEngine.MonoBehaviour {
         private void Awake() {
                 statBuffsDct[StatType.Armor] = UpgradeType.Armor;
                 statBuffsDct[StatType.Damage] = UpgradeType.Damage;
-                statBuffsDct[StatType.HP] = UpgradeType.HP;
+                statBuffsDct[StatType.Hp] = UpgradeType.HP;
                 statBuffsDct[StatType.Mana] = UpgradeType.Mana;
                 statBuffsDct[StatType.SkillPower] = UpgradeType.SkillPower;
                 casterBuffsDct[StatType.Damage] = UpgradeType.CasterBuffDamage;
-                casterBuffsDct[StatType.HP] = UpgradeType.CasterBuffHP;
+                casterBuffsDct[StatType.Hp] = UpgradeType.CasterBuffHP;
                 casterBuffsDct[StatType.Mana] = UpgradeType.CasterBuffMana;
                 casterBuffsDct[StatType.Armor] = UpgradeType.CasterBuffArmor;
                 casterBuffsDct[StatType.SkillPower] = UpgradeType.CasterBuffSkillPower;
                 enemyBuffsDct[StatType.Damage] = UpgradeType.EnemyBuffDamage;
-                enemyBuffsDct[StatType.HP] = UpgradeType.EnemyBuffHP;
+                enemyBuffsDct[StatType.Hp] = UpgradeType.EnemyBuffHP;
                 enemyBuffsDct[StatType.Mana] = UpgradeType.EnemyBuffMana;
                 enemyBuffsDct[StatType.Armor] = UpgradeType.EnemyBuffArmor;
                 enemyBuffsDct[StatType.SkillPower] = UpgradeType.EnemyBuffSkillPower;
@@ -400,7 +400,7 @@ public class ItemUpgrade : UnityEngine.MonoBehaviour {
                 case UpgradeType.Damage:
                         return FindAmountFromBuffArray(buffs.buffsByLevel, StatType.Damage, level);
                 case UpgradeType.HP:
-                        return FindAmountFromBuffArray(buffs.buffsByLevel, StatType.HP, level);
+                        return FindAmountFromBuffArray(buffs.buffsByLevel, StatType.Hp, level);
                 case UpgradeType.Mana:
                         return FindAmountFromBuffArray(buffs.buffsByLevel, StatType.Mana, level);
                 case UpgradeType.SkillPower:
@@ -423,11 +423,11 @@ public class ItemUpgrade : UnityEngine.MonoBehaviour {
                 case UpgradeType.SkillDuration:
                         return skill.GetSkillDuration(level);
                 case UpgradeType.VampirismHP:
-                        return FindAmountFromBuffArray(skill.casterBuffs, StatModifierType.Vampirism, level);
+                        return FindAmountFromBuffArray(skill.casterBuffs, StatModifierType.PerDamagePercent, level);
                 case UpgradeType.CasterBuffDamage:
                         return FindAmountFromBuffArray(skill.casterBuffs, StatType.Damage, level);
                 case UpgradeType.CasterBuffHP:
-                        return FindAmountFromBuffArray(skill.casterBuffs, StatType.HP, level);
+                        return FindAmountFromBuffArray(skill.casterBuffs, StatType.Hp, level);
                 case UpgradeType.CasterBuffMana:
                         return FindAmountFromBuffArray(skill.casterBuffs, StatType.Mana, level);
                 case UpgradeType.CasterBuffArmor:
@@ -437,7 +437,7 @@ public class ItemUpgrade : UnityEngine.MonoBehaviour {
                 case UpgradeType.EnemyBuffDamage:
                         return FindAmountFromBuffArray(skill.enemyBuffs, StatType.Damage, level);
                 case UpgradeType.EnemyBuffHP:
-                        return FindAmountFromBuffArray(skill.enemyBuffs, StatType.HP, level);
+                        return FindAmountFromBuffArray(skill.enemyBuffs, StatType.Hp, level);
                 case UpgradeType.EnemyBuffMana:
                         return FindAmountFromBuffArray(skill.enemyBuffs, StatType.Mana, level);
                 case UpgradeType.EnemyBuffArmor:

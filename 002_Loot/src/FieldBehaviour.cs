@@ -1,5 +1,4 @@
 using UnityEngine;
-using OPS.AntiCheat.Field;
 using OPS.AntiCheat.Attribute;
 using UnityEngine.Networking;
 

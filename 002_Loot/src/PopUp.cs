@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 public class PopUp : MonoBehaviour 
@@ -9,6 +8,8 @@ public class PopUp : MonoBehaviour
     private PopUpManager popUpManager;
 
     public float tempWidth;
+    public UILabel titleLabel;
+    public UILabel descriptionLabel;
     /// <summary>
     /// True only after the action overload runs; OnDismiss clears it.
     /// </summary>
@@ -17,10 +18,14 @@ public class PopUp : MonoBehaviour
 
     void Awake()
     {
+        popUpManager = PopUpManager.GetInstance();
     }
 
     public void CreatePopUp(string title, string description, float width)
     {
+        titleLabel.text = title;
+        descriptionLabel.text = description;
+        tempWidth = width;
     }
 
     public void CreateFrame(float frameWidth, float frameHeight)
@@ -43,6 +48,7 @@ public class PopUp : MonoBehaviour
     public void CreatePopUpButtons(string title, string description, float width, float textOffset)
     {
         //Version para Popup sin accion
+        CreatePopUp(title, description, width);
     }
 
     public void OnSelectSoundClick()
@@ -53,6 +59,11 @@ public class PopUp : MonoBehaviour
 
     public void OnSelect()
     {
+        if (withAction)
+        {
+            confirmationAction.Execute();
+        }
+        OnDismiss();
     }
     
     public void OnDismiss()
@@ -62,6 +73,7 @@ public class PopUp : MonoBehaviour
             // Only the flag is reset here; confirmationAction keeps its last value.
             withAction = false;
         }
+        popUpManager.Close();
     }
     
     public void Confirm()

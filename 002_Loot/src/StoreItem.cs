@@ -1087,7 +1087,7 @@ public class StoreItem : MonoBehaviour
 				label.transform.localPosition = new Vector3 (label.transform.localPosition.x - OFFSET_LABEL_ADDITIVE, label.transform.localPosition.y,label.transform.localPosition.z);
 			}
 			break;
-		case StatModifierType.PerSecond:// offset adjusted
+		case StatModifierType.AdditivePerSecond:// offset adjusted
 			if (amount > 0) {
 				label.text = "+" + amount.ToString () + "/sec";
 				label.transform.localPosition = new Vector3 (label.transform.localPosition.x - OFFSET_LABEL_PERSECOND, label.transform.localPosition.y,label.transform.localPosition.z);
@@ -1096,7 +1096,7 @@ public class StoreItem : MonoBehaviour
 				label.transform.localPosition = new Vector3 (label.transform.localPosition.x - OFFSET_LABEL_PERSECOND, label.transform.localPosition.y,label.transform.localPosition.z);
 			}
 			break;
-		case StatModifierType.Max:
+		case StatModifierType.AdditiveMaxValue:
 			if (amount > 0) {
 				label.text = "[3ce900]MAX +" + amount.ToString ();
 				label.transform.localPosition = new Vector3 (label.transform.localPosition.x - OFFSET_LABEL_MAX, label.transform.localPosition.y,label.transform.localPosition.z);

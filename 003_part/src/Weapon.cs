@@ -66,7 +66,7 @@ public class Weapon : MonoBehaviour {
 			pSystem.Play();
 			
 			other.SendMessage("Hit", 
-				new DamageInfo(statController.GetStatValue(StatType.AttackValue), DamageInfo.ATTACK_TYPE.MELEE));
+				new DamageInfo(statController.GetStatValue(StatType.Damage), DamageInfo.ATTACK_TYPE.MELEE));
 		
 			thePlayer.SendMessage("EnemyHasBeenHit");
 		}

@@ -9,8 +9,9 @@ namespace Melmera.Game
     [Flags]
     public enum GameTimerOptions
     {
-        ForceMax = 1,
-        OnlyOnline = 2,
-        AutoSaveData = 4,
+        NONE = 0,
+        FORCE_MAX = 1,
+        ONLY_ONLINE = 2,
+        AUTO_SAVE = 4,
     }
 }

@@ -156,7 +156,7 @@ namespace Melmera.Game
 
 			// The clock starts only on the first drop from full; further drops keep the older
 			// timestamp.
-			if(value < 0 && m_value == m_maxValue) m_lostValueTimeStamp = DateTime.UtcNow;
+			if(value < 0 && m_value == m_maxValue) m_lostValueTimeStamp = DateTimeServerU.UtcNow;
 			
 			m_value += value;
 

@@ -16,7 +16,9 @@ namespace Melmera.Internal {
         Abstract = 64,
         Interface = 128,
 
-        Internal = 256
+        Internal = 256,
+
+        Hidden = 512
     }
 
 } // namespace Melmera.Internal

@@ -1,0 +1,37 @@
+using System;
+
+namespace Melmera
+{
+    /// <summary>
+    /// The UTC clock of the time server: the local clock moved by the offset found at the last Sync.
+    /// </summary>
+    public static class DateTimeServerU
+    {
+        private static TimeSpan m_offset;
+        private static bool m_synced;
+
+        public static DateTime UtcNow
+        {
+            get { return DateTime.UtcNow + m_offset; }
+        }
+
+        public static bool synced
+        {
+            get { return m_synced; }
+        }
+
+        /// <summary>
+        /// Asks the servers for the time (see TimeU.GetServerTime); done gets whether one answered.
+        /// </summary>
+        public static void Sync(Action<bool> done, params string[] url)
+        {
+            TimeU.GetServerTime(response => {
+                if (response.success) {
+                    m_offset = response.date.ToUniversalTime() - DateTime.UtcNow;
+                    m_synced = true;
+                }
+                if (done != null) done(response.success);
+            }, url);
+        }
+    }
+}
