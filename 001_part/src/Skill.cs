@@ -10,7 +10,7 @@ public abstract class Skill : MonoBehaviour
 	public string skillID;
 	public int skillLevel = 1;
 
-	public bool usesMana = true;
+	public bool usesMana;
 	public float[] manaCost = new float[0];
 	public float[] skillDamage = new float[0];
 	public float[] skillDuration = new float[0];
