@@ -826,8 +826,8 @@ public class StoreItem : MonoBehaviour
 			}
 			else if( type == ItemType.Gem )
 			{
-				// Gem packs are credited through AddGold with gemAmount.
-				Profile.AddGold( gemAmount, autoSave: true );
+				// Gem packs are credited through AddGem with gemAmount.
+				Profile.AddGem( gemAmount, autoSave: true );
 			}
 			else
 			{
