@@ -680,6 +680,7 @@ public class SurvivalManager : MonoBehaviour {
 		PrepareSurvival();
 		PositionPlayer();
 		Time.timeScale = 1f;
+		Init();
 	}
 
 	private void MainMenuButton(){
