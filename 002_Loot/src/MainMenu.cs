@@ -65,5 +65,6 @@ public class MainMenu : MonoBehaviour {
 
     public void ShareApp()
     {
+        ShareManager.instance.ShowShare();
     }
 }

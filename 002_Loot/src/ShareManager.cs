@@ -39,9 +39,31 @@ public class ShareManager : MonoBehaviour {
 
 
 
+    /// <summary>
+    /// Opens the platform's share sheet with the text, the link and the image; only Android has one
+    /// here, reached through its activity as AndroidNative reaches it.
+    /// </summary>
     public void Share(string message, string url = null, string filePath = null)
     {
-       
+        if (Application.platform != RuntimePlatform.Android)
+        {
+            Debug.LogWarning("Share is only available on Android");
+            return;
+        }
+
+        AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
+        AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent");
+        intent.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
+        intent.Call<AndroidJavaObject>("setType", string.IsNullOrEmpty(filePath) ? "text/plain" : "image/jpeg");
+        intent.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), string.IsNullOrEmpty(url) ? message : message + " " + url);
+        if (!string.IsNullOrEmpty(filePath))
+        {
+            AndroidJavaObject uri = new AndroidJavaClass("android.net.Uri").CallStatic<AndroidJavaObject>("parse", filePath);
+            intent.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uri);
+        }
+
+        AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+        activity.Call("startActivity", intentClass.CallStatic<AndroidJavaObject>("createChooser", intent, message));
     }
     
 

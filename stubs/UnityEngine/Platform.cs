@@ -46,6 +46,7 @@ namespace UnityEngine
             return default(T);
         }
 
+        public override string ToString() { return m_class; }
         public void Dispose() { }
     }
 
