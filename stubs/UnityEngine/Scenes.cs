@@ -77,11 +77,13 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return s_active; }
         public static bool SetActiveScene(Scene scene)
         {
+            if (!scene.IsValid()) throw new ArgumentException("SceneManager.SetActiveScene failed; invalid scene");
             if (!scene.isLoaded) return false;
             s_active = scene;
             return true;
         }
         public static Scene GetSceneByName(string name) { return loaded.FirstOrDefault(s => s.name == name); }
+        public static Scene GetSceneByBuildIndex(int buildIndex) { return loaded.FirstOrDefault(s => s.buildIndex == buildIndex && buildIndex >= 0); }
 
         static int IndexOf(string name) { return s_build.FindIndex(p => p.Key == name); }
 

@@ -21,15 +21,16 @@ namespace Melmera
         }
 
         /// <summary>
-        /// Asks the servers for the time (see TimeU.GetServerTime); done gets whether one answered.
+        /// Asks the servers for the time (see TimeU.GetServerTime); synced, and done, tell whether
+        /// one answered. A failed sync keeps the last offset.
         /// </summary>
         public static void Sync(Action<bool> done, params string[] url)
         {
             TimeU.GetServerTime(response => {
                 if (response.success) {
                     m_offset = response.date.ToUniversalTime() - DateTime.UtcNow;
-                    m_synced = true;
                 }
+                m_synced = response.success;
                 if (done != null) done(response.success);
             }, url);
         }

@@ -309,8 +309,8 @@ namespace Melmera
 
         private void OnLoadFinish()
         {
-            // Looked up by name, so this relies on m_targetSceneName being set.
-            SceneManager.SetActiveScene(SceneManager.GetSceneByName(m_targetSceneName));
+            // Looked up the way it was loaded: by name, or by index when no name is set.
+            SceneManager.SetActiveScene(String.IsNullOrEmpty(m_targetSceneName) ? SceneManager.GetSceneByBuildIndex(m_targetSceneIndex) : SceneManager.GetSceneByName(m_targetSceneName));
 
             StopCoroutine("UpdateLoader");
 
