@@ -79,7 +79,6 @@ namespace Game.Tests
 
     public class SkillTests : TestWorld
     {
-        protected GameObject player;
         protected StatController stats;
 
         protected void MakePlayer(float mana)
