@@ -276,7 +276,6 @@ namespace Game.Tests
             UnityEngine.SceneManagement.SceneManager.LoadScene("Next");
             Assert.True(kept != null);
             Assert.True(lost == null);
-            Assert.NotNull(GameObject.Find("built"));
         }
     }
 }

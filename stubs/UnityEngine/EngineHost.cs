@@ -153,7 +153,7 @@ namespace UnityEngine
                 {
                     if (m.Name != name) continue;
                     ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == 0 || (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType || true : ps[0].ParameterType.IsInstanceOfType(value))))
+                    if (ps.Length == 0 || (ps.Length == 1 && (value == null || ps[0].ParameterType.IsInstanceOfType(value))))
                     {
                         if (found == null || ps.Length == 1) found = m;
                     }
@@ -336,7 +336,7 @@ namespace UnityEngine
                 foreach (object e in src) l.Add(CopyValue(e, map, seen));
                 return l;
             }
-            if (t.IsClass && t.IsSerializable && !(v is string) && !(v is Delegate) && t.Namespace != "System")
+            if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !(v is string) && !(v is Delegate) && t.Namespace != "System")
             {
                 object k = MemberwiseCopy(v);
                 Remap(k, map, seen);
