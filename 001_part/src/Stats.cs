@@ -45,10 +45,6 @@ public class StatModifier : System.ICloneable
 	// Seconds left; 0 or less means it stays until removed.
 	public float Duration;
 
-	public StatModifier()
-	{
-	}
-
 	public StatModifier(StatType statName, StatModifierType modifierType, float amount, float duration)
 	{
 		StatName = statName;

@@ -12,10 +12,6 @@ public class ItemCost
 	public int cost;
 	public CURRENCY_TYPE currency;
 
-	public ItemCost()
-	{
-	}
-
 	public ItemCost(int cost, CURRENCY_TYPE currency)
 	{
 		this.cost = cost;

@@ -37,7 +37,6 @@ public class UIButtonMessage : MonoBehaviour
 {
     public GameObject target;
     public string functionName;
-    public bool includeChildren;
 
     void OnClick()
     {

@@ -14,7 +14,6 @@ namespace Prime31
 
     public class GPGQuestMilestone
     {
-        public string questMilestoneId;
         public string rewardData;
     }
 

@@ -54,17 +54,15 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public bool isKinematic { get; set; }
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public void MovePosition(Vector3 position) { transform.position = position; }
     }
 
-    /// <summary>Moves its transform as asked; there is no collision, so it is always grounded.</summary>
+    /// <summary>Moves its transform as asked; there is no collision.</summary>
     public class CharacterController : Collider
     {
         Vector3 m_moved;
         public Vector3 velocity { get; private set; }
-        public bool isGrounded { get { return true; } }
         public CollisionFlags Move(Vector3 motion)
         {
             transform.position += motion;

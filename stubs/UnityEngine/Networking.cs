@@ -26,8 +26,6 @@ namespace UnityEngine.Networking
         readonly BinaryWriter m_writer;
         public NetworkWriter() { m_writer = new BinaryWriter(m_stream); }
         public void Write(float value) { m_writer.Write(value); }
-        public void Write(int value) { m_writer.Write(value); }
-        public void Write(string value) { m_writer.Write(value); }
         /// <summary>Seven bits a byte, low bits first; the high bit says another byte follows.</summary>
         public void WritePackedUInt32(uint value)
         {
@@ -41,8 +39,6 @@ namespace UnityEngine.Networking
         readonly BinaryReader m_reader;
         public NetworkReader(byte[] buffer) { m_reader = new BinaryReader(new MemoryStream(buffer)); }
         public float ReadSingle() { return m_reader.ReadSingle(); }
-        public int ReadInt32() { return m_reader.ReadInt32(); }
-        public string ReadString() { return m_reader.ReadString(); }
         public uint ReadPackedUInt32()
         {
             uint value = 0; int shift = 0; byte b;

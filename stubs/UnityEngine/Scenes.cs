@@ -17,7 +17,6 @@ namespace UnityEngine
         }
         public bool isDone { get; private set; }
         public float progress { get { return isDone ? 1f : (m_frames - m_left) / (float)m_frames; } }
-        public bool allowSceneActivation { get; set; } = true;
 
         bool EngineHost.IFrameWork.Step()
         {
@@ -72,8 +71,6 @@ namespace UnityEngine.SceneManagement
         internal static void Register(string name, Action build) { s_build.Add(new KeyValuePair<string, Action>(name, build)); }
 
         public static int sceneCountInBuildSettings { get { return s_build.Count; } }
-        public static int sceneCount { get { return loaded.Count; } }
-        public static Scene GetSceneAt(int index) { return loaded[index]; }
         public static Scene GetActiveScene() { return s_active; }
         public static bool SetActiveScene(Scene scene)
         {
@@ -116,12 +113,6 @@ namespace UnityEngine.SceneManagement
             if (!s.IsValid()) return false;
             Unload(s);
             return true;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            Scene s = GetSceneByName(sceneName);
-            return new AsyncOperation(1, () => Unload(s));
         }
 
         static void Unload(Scene s)

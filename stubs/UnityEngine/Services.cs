@@ -13,10 +13,7 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static int frameCount { get { return EngineHost.frame; } }
 
         internal static void Advance(float dt)
         {
@@ -41,7 +38,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
         public static void LogError(object message, Object context) { Write("Error", message); }
-        public static void LogException(Exception e) { Write("Exception", e); }
     }
 
     /// <summary>A key-value store kept in memory for the process, as the device keeps it between runs.</summary>
@@ -50,11 +46,8 @@ namespace UnityEngine
         static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
         public static int GetInt(string key, int defaultValue = 0) { object v; return s_values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
         public static void SetInt(string key, int value) { s_values[key] = value; }
-        public static float GetFloat(string key, float defaultValue = 0f) { object v; return s_values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-        public static void SetFloat(string key, float value) { s_values[key] = value; }
         public static string GetString(string key, string defaultValue = "") { object v; return s_values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
         public static void SetString(string key, string value) { s_values[key] = value; }
-        public static bool HasKey(string key) { return s_values.ContainsKey(key); }
         public static void DeleteKey(string key) { s_values.Remove(key); }
         public static void DeleteAll() { s_values.Clear(); }
         public static void Save() { }
@@ -93,7 +86,6 @@ namespace UnityEngine
         public static bool isEditor { get; set; }
         public static string identifier { get; set; }
         public static string streamingAssetsPath { get; set; }
-        public static string persistentDataPath { get { return Path.GetTempPath(); } }
 
         internal static void Reset()
         {
