@@ -172,6 +172,7 @@ namespace Game.Tests
             Tap(sword);
             Assert.Equal(StoreItem.State.Owned, sword.currentState);
             Assert.Equal(400, Profile.gold);
+            Assert.Equal("400", globals.goldLabel.text);
             Assert.Equal("Equip", sword.buttonLabel.text);
             Assert.Equal("button_blue_store", sword.buttonLocked.GetComponent<UISprite>().spriteName);
 

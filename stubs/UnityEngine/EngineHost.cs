@@ -211,7 +211,9 @@ namespace UnityEngine
             {
                 if (c.done || !s_coroutines.Contains(c)) continue;
                 if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) { s_coroutines.Remove(c); continue; }
-                if (c.startFrame == frame && c.startPhase >= phase) continue;
+                // A wait starts counting the frame after it was yielded; only the end of the frame it
+                // was yielded in can still come the same frame.
+                if (c.startFrame == frame && !(c.wait is WaitForEndOfFrame && c.startPhase < phase)) continue;
                 if (ready(c)) Step(c);
             }
         }
