@@ -142,8 +142,13 @@ namespace Game.Tests
             survival.PrepareSurvival();
             survival.Init();
             EngineHost.Run(6f);
-            survival.SendMessage("PlayerKilled");
+            pc.AttackButton();
             EngineHost.Frame();
+            player.GetComponent<PhotonView>().RPC("TakeDamage", PhotonTargets.All, 1500f, false);
+            pc.TakeDamage(10f, false);
+            EngineHost.Frame();
+            Assert.Equal(STATE.DYING, pc.state);
+            Assert.Single(GameAnalyticsSDK.GameAnalytics.Events, e => e.StartsWith("Progression:Complete"));
             Assert.True(survival.EndSurvivalScreen.activeSelf);
             Assert.Equal("You reached wave 0", survival.EndSurvivalTitle.text);
             Assert.Equal("3", survival.EndSurvivalWaveRec.text);
@@ -159,8 +164,15 @@ namespace Game.Tests
             Assert.Equal(2, survival.remainingRevives);
             Assert.Equal(SurvivalManager.SURVIVAL_STATE.ENEMIES, survival.state);
             Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(100, pc.pseudoLife);
+            Assert.Equal(1f, lifeBarGO.GetComponent<UISlider>().sliderValue);
+            EngineHost.Frame();
+            pc.AttackButton();
+            Assert.True(pc.myAnimation.IsPlaying(Globals.ANIM_ATTACK1));
+            EngineHost.Run(0.3f);
+            Assert.Equal(STATE.IDLE, pc.state);
 
-            survival.SendMessage("PlayerKilled");
+            pc.TakeDamage(1500f, false);
             EngineHost.Frame();
             survival.SendMessage("RetryButton");
             Assert.Equal(Constants.SURVIVAL_MAX_REVIVES, survival.remainingRevives);
@@ -186,7 +198,7 @@ namespace Game.Tests
             Assert.Equal(1, survival.currentWaveIndex);
             EngineHost.Run(1.1f);
             Assert.Equal("Wave 1", overlay.text);
-            survival.SendMessage("PlayerKilled");
+            pc.TakeDamage(1500f, false);
             EngineHost.Frame();
             Assert.True(tournamentEnd.activeSelf);
             Assert.False(survival.EndSurvivalScreen.activeSelf);

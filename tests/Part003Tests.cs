@@ -115,7 +115,7 @@ namespace Game.Tests
             weapon.SendMessage("OnTriggerEnter", contact);
             Assert.Empty(enemy.hits);
 
-            pc.state = STATE.ATTACK;
+            pc.AttackButton();
             weapon.SendMessage("OnTriggerEnter", contact);
             weapon.SendMessage("OnTriggerEnter", contact);
             Assert.Equal(12, enemy.hits.Single().damage);
@@ -124,7 +124,8 @@ namespace Game.Tests
             Assert.True(GameObject.Find("Enemies_HitEffect").GetComponentInChildren<ParticleSystem>().isPlaying);
             Assert.Equal(1, player.GetComponent<SkillController>().enemiesHit);
 
-            weapon.ClearEnemiesHit();
+            EngineHost.Run(0.3f);
+            pc.AttackButton();
             weapon.SendMessage("OnTriggerEnter", contact);
             Assert.Equal(2, enemy.hits.Count);
         }
@@ -194,9 +195,11 @@ namespace Game.Tests
                 Add<ParticleSystem>(fx);
                 typeof(Arrow).GetField(f).SetValue(arrow, fx);
             }
-            Globals.arrowTarget = Obj("Target");
-            Globals.arrowTarget.transform.position = new Vector3(10, 0, 0);
-            On(go, Globals.arrowTarget);
+            GameObject target = Obj("SkillEffectTarget"), globals = Obj("_Main Camera");
+            target.transform.position = new Vector3(10, 0, 0);
+            Add<Globals>(globals);
+            On(go, target, globals);
+            EngineHost.Frame();
             return arrow;
         }
 

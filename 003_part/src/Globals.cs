@@ -27,6 +27,11 @@ public class Globals : MonoBehaviour
 	public UILabel gemLabel;
 	public UILabel overlayLabel;
 
+	void Start()
+	{
+		arrowTarget = GameObject.Find("SkillEffectTarget");
+	}
+
 	void ShowForge(GameObject item)
 	{
 		forge.gameObject.SetActive(true);

@@ -19,6 +19,23 @@ public class PlayerController : PlayerControllerMP
 	}
 
 	/// <summary>
+	/// At no life left the player dies, once, and the survival mode, where there is one, is told.
+	/// </summary>
+	public override void TakeDamage(float damage, bool pushBack)
+	{
+		base.TakeDamage(damage, pushBack);
+		if (pseudoLife > 0 || state == STATE.DYING) {
+			return;
+		}
+
+		ChangeState(STATE.DYING);
+		SurvivalManager survival = (SurvivalManager)FindObjectOfType(typeof(SurvivalManager));
+		if (survival != null) {
+			survival.SendMessage("PlayerKilled");
+		}
+	}
+
+	/// <summary>
 	/// Charges the cost and, when it is paid, brings the player back with full life.
 	/// </summary>
 	public void Revive(ItemCost cost)
@@ -28,6 +45,7 @@ public class PlayerController : PlayerControllerMP
 		}
 
 		pseudoLife = pseudoMaxLife;
+		lifeBar.sliderValue = 1f;
 		ChangeState(STATE.SPAWN);
 	}
 }

@@ -14,7 +14,7 @@ public class PlayerControllerMP : Photon.MonoBehaviour {
 	private UIButtonExtended attackButton;
 	
 	
-	private UISlider lifeBar;
+	protected UISlider lifeBar;
 
 	public Vector3 horizontalVelocity;
 
@@ -205,6 +205,7 @@ public class PlayerControllerMP : Photon.MonoBehaviour {
 	/// </summary>
 	public virtual IEnumerator Attack () {
 		queuedAttacks = 1; 
+		wasInterrupted = false;
 		
 		attackType = 0;
 		receivedAttackType = 1;		
@@ -229,6 +230,8 @@ public class PlayerControllerMP : Photon.MonoBehaviour {
 				case 3: anim = Globals.ANIM_ATTACK3; break;
 				case 4: anim = Globals.ANIM_ATTACK4; break;
 				}
+				// Each swing can hit the enemies the last one hit.
+				if(activeWeapon != null) activeWeapon.ClearEnemiesHit();
 				myAnimation.Rewind(anim);
 				myAnimation.Play(anim);
 				
