@@ -85,10 +85,12 @@ namespace Game.Tests
             Assert.False(popups.inScreen || popUp.gameObject.activeSelf);
             Assert.Equal(1, PlayerPrefs.GetInt("TUTORIAL_1"));
 
+            popups.Show("Sell", "Sure?", PopUpManager.PopUpButtons.Okay, new ButtonAction(TutorialController.instance.gameObject, "ShowTutorial", 2));
             popups.ShowChallengeMessage("Bonus", "You won", PopUpManager.PopUpButtons.Done, null, string.Empty, 5);
             Assert.Equal("You won +5", popUp.descriptionLabel.text);
             popUp.OnSelect();
             Assert.False(popups.inScreen);
+            Assert.Equal(0, PlayerPrefs.GetInt("TUTORIAL_2"));
         }
 
         [Fact]
@@ -136,19 +138,20 @@ namespace Game.Tests
             On(go);
             EngineHost.Frame();
 
-            IAP.instance.Requested.Clear();
+            BillingStore.Requested.Clear();
             pack.StarterPack();
             Assert.Equal("Starter pack", popUp.titleLabel.text);
             popUp.OnSelect();
-            Assert.Equal(new[] { "starter_pack" }, IAP.instance.Requested);
+            Assert.Equal(new[] { "starter_pack" }, BillingStore.Requested);
             Assert.True(button.activeSelf);
-            IAP.instance.CompletePurchaseForTest("gold_pack_1");
+            IAP.instance.BuyProduct("gold_pack_1");
+            BillingStore.CompletePurchaseForTest("gold_pack_1");
             Assert.True(button.activeSelf);
-            IAP.instance.CompletePurchaseForTest("starter_pack");
+            BillingStore.CompletePurchaseForTest("starter_pack");
             Assert.False(button.activeSelf);
             go.SetActive(false);
 
-            PlayerPrefs.SetInt("iap_starterPackBought", 1);
+            EngineHost.Reset(keepPlayerPrefs: true);
             GameObject again = Obj("StarterPack2");
             GameObject button2 = Obj("button", null, again);
             Add<StarterPackManager>(again, s => typeof(StarterPackManager).GetField("starterPackButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(s, button2));

@@ -182,7 +182,7 @@ namespace Game.Tests
             Assert.Equal("Equipped", PlayerPrefs.GetString("barbarian_sword_01"));
             Assert.Equal(15, Damage);
             Assert.Equal("Upgrade", sword.buttonLabel.text);
-            Assert.Equal("[3ce900]+[3ce900]03", sword.label01.GetComponent<UILabel>().text);
+            Assert.Equal("[3ce900]+03", sword.label01.GetComponent<UILabel>().text);
 
             Tap(sword);
             Assert.Equal(1, sword.itemLevel);
@@ -344,6 +344,11 @@ namespace Game.Tests
             Assert.Equal(1, ring.itemLevel);
             Assert.Equal(16, Damage);
             Assert.Equal(850, Profile.gold);
+
+            ring.useForgeUpgrade = true;
+            forge.materialStoreItems = new[] { ring, ring, ring };
+            Tap(ring);
+            Assert.Equal("4", forge.forgeStatsGrid.transform.GetChild(1).Find("stat_current_label").GetComponent<UILabel>().text);
         }
 
         [Fact]
@@ -369,27 +374,36 @@ namespace Game.Tests
             Assert.Equal(90, Profile.gems);
             Assert.Equal(2500, Profile.gold);
 
-            IAP.instance.Requested.Clear();
+            BillingStore.Requested.Clear();
             gems.BuyIAPItem();
-            Assert.Equal(new[] { "gem_pack_1" }, IAP.instance.Requested);
+            Assert.Equal(new[] { "gem_pack_1" }, BillingStore.Requested);
             Assert.Equal(90, Profile.gems);
+            BillingStore.CompletePurchaseForTest("gem_pack_1");
+            Assert.Equal(110, Profile.gems);
+            Assert.Equal(2500, Profile.gold);
         }
 
         [Fact]
         public void Job_SkillCardBuysAtLevelOneEquipsAndUpgrades()
         {
             Profile.AddGold(1000);
-            MakeStore();
-            GameObject skillGO = Obj("Fireball");
-            Add<SphereCollider>(skillGO);
-            SkillProjectile fireball = Add<SkillProjectile>(skillGO, s =>
+            SkillProjectile fireball = null;
+            StoreItem FireballCard()
             {
-                s.skillID = "SKILL_FIREBALL"; s.manaCost = new float[] { 10, 10, 10, 10, 10 }; s.skillDamage = new float[] { 20, 25, 30, 35, 40 }; s.skillDuration = new float[] { 1, 1, 1, 1, 1 };
-                s.casterBuffs = new[] { new StatModifierByLevel { StatName = StatType.Damage, Amount = new float[] { 1, 2, 3, 4, 5 } } };
-            });
-            On(skillGO);
-            StoreItem card = Card("03Skill01", StoreItem.ItemType.Skill, "ignored", s => { s.itemObject = skillGO; s.coinSprite = null; });
-            EngineHost.Frame();
+                MakeStore();
+                GameObject skillGO = Obj("Fireball");
+                Add<SphereCollider>(skillGO);
+                fireball = Add<SkillProjectile>(skillGO, s =>
+                {
+                    s.skillID = "SKILL_FIREBALL"; s.manaCost = new float[] { 10, 10, 10, 10, 10 }; s.skillDamage = new float[] { 20, 25, 30, 35, 40 }; s.skillDuration = new float[] { 1, 1, 1, 1, 1 };
+                    s.casterBuffs = new[] { new StatModifierByLevel { StatName = StatType.Damage, Amount = new float[] { 1, 2, 3, 4, 5 } } };
+                });
+                On(skillGO);
+                StoreItem item = Card("03Skill01", StoreItem.ItemType.Skill, "ignored", s => { s.itemObject = skillGO; s.coinSprite = null; s.equippedGlowSprite.alpha = 0f; });
+                EngineHost.Frame();
+                return item;
+            }
+            StoreItem card = FireballCard();
             Assert.Equal("SKILL_FIREBALL", card.itemID);
             Assert.Equal(new[] { ItemUpgrade.UpgradeType.SkillDamage, ItemUpgrade.UpgradeType.CasterBuffDamage }, card.statsToUpgrade);
 
@@ -406,6 +420,11 @@ namespace Game.Tests
             Assert.Equal(2, fireball.skillLevel);
             Assert.Equal(800, Profile.gold);
             Assert.True(storeSkill.upgradeSkillPanel.activeSelf);
+
+            EngineHost.Reset(keepPlayerPrefs: true);
+            card = FireballCard();
+            Assert.Same(card, storeSkill.skillSlots[0]);
+            Assert.Equal(1f, card.equippedGlowSprite.alpha);
         }
 
         [Fact]

@@ -228,7 +228,8 @@ public class ItemForge : UnityEngine.MonoBehaviour {
                         gemButtonSuccess.text = string.Empty;
                 }
                 UnityEngine.Debug.Log("forge show4");
-                int statCount = selectedItemBuffs.buffsByLevel.Length;
+                // An accessory has its one modifier; weapons and armour have a row per buff.
+                int statCount = selectedItem.type == StoreItem.ItemType.Accessory ? 1 : selectedItemBuffs.buffsByLevel.Length;
                 // A single stat is shifted down one row, so it sits in the middle slot rather than
                 // the top one.
                 int rowOffset = statCount == 1 ? 1 : 0;

@@ -37,6 +37,10 @@ public class PopUpManager : MonoBehaviour
 
 	public void Show(string title, string text, PopUpButtons buttons, ButtonAction action)
 	{
+		// The popup on screen gives way, and its action with it.
+		if (inScreen) {
+			popUp.OnDismiss();
+		}
 		popUp.gameObject.SetActive(true);
 		if (action != null) {
 			popUp.CreatePopUpButtons(title, text, width, textOffset, action);

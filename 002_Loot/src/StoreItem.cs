@@ -473,6 +473,9 @@ public class StoreItem : MonoBehaviour
 			case State.Equipped:
 				if( this.type == ItemType.Skill )
 				{
+					// The skill goes back to the slot EquipItem saved, with its equipped look.
+					storeSkill.skillSlots[PlayerPrefs.GetInt(itemSlotKey)] = this;
+					EquippedGlowActive(true);
 				}
 				else if( this.type == ItemType.Consumable || this.type == ItemType.Accessory )
 				{
@@ -1080,10 +1083,10 @@ public class StoreItem : MonoBehaviour
 		case StatModifierType.Additive:
 			if (amount > 0) {
 				// The "00" format pads to two digits, so 5 shows as 05.
-				label.text = "[3ce900]+" + amount.ToString ("[3ce900]00");
+				label.text = "[3ce900]+" + amount.ToString ("00");
 				label.transform.localPosition = new Vector3 (label.transform.localPosition.x - OFFSET_LABEL_ADDITIVE, label.transform.localPosition.y,label.transform.localPosition.z);
 			} else {
-				label.text = "[e90000]" + amount.ToString ("[e90000]00");
+				label.text = "[e90000]" + amount.ToString ("00");
 				label.transform.localPosition = new Vector3 (label.transform.localPosition.x - OFFSET_LABEL_ADDITIVE, label.transform.localPosition.y,label.transform.localPosition.z);
 			}
 			break;
