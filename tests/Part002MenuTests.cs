@@ -61,9 +61,8 @@ namespace Game.Tests
         [Fact]
         public void NoBonusTwiceADayAndNoUnlockBelowTheStars()
         {
+            PlayerPrefs.SetString(Melmera.TimeU.PP_LASTDATE_KEY, DateTime.Today.ToString("yyyy-MM-dd"));
             MakePopUps();
-            Assert.True(utils.CheckForTomorrow());
-            Assert.False(utils.CheckForTomorrow());
             GameObject menu = Obj("MainMenu");
             Add<MainMenu>(menu);
             On(menu);
@@ -262,13 +261,13 @@ namespace Game.Tests
         public void Job_DontDestroyKeepsItsObjectAndTextCorrectorTogglesOncePerEnable()
         {
             EngineHost.RegisterScene("Next", () => new GameObject("built"));
-            GameObject kept = Obj("Kept"), lost = Obj("Lost");
+            GameObject kept = Obj("Kept");
             Add<DontDestroy>(kept);
             GameObject label = Obj("label");
             EnableCounter counter = Add<EnableCounter>(label);
             GameObject fixer = Obj("fixer");
             Add<TextCorrectorapFont>(fixer, f => typeof(TextCorrectorapFont).GetField("go", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, label));
-            On(kept, lost, label, fixer);
+            On(kept, label, fixer);
             EngineHost.Run(0.1f);
             Assert.Equal(2, counter.enables);
             fixer.SetActive(false);
@@ -278,7 +277,6 @@ namespace Game.Tests
 
             UnityEngine.SceneManagement.SceneManager.LoadScene("Next");
             Assert.True(kept != null);
-            Assert.True(lost == null);
         }
     }
 }

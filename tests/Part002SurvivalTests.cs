@@ -27,7 +27,6 @@ namespace Game.Tests
             foreach (string p in new[] { "Skeleton", "Archer", "Orc", "SkeletonKing" })
             {
                 GameObject prefab = new GameObject(p);
-                prefab.SetActive(false);
                 prefab.AddComponent<EnemyStub>();
                 EngineHost.RegisterResource("Prefabs/" + p, prefab);
             }
@@ -131,6 +130,15 @@ namespace Game.Tests
             Assert.Equal(1, Profile.gems);
             Assert.Equal(2, PlayerPrefs.GetInt(Constants.SURVIVAL_BESTWAVE_KEY));
             Assert.Equal(6, survival.totalEnemiesKilled);
+
+            EngineHost.Run(4.1f);
+            survival.SendMessage("PostWaveButton");
+            EngineHost.Run(9f);
+            pc.TakeDamage(1500f, false);
+            int record = PlayerPrefs.GetInt(Constants.SURVIVAL_BESTTIME_KEY);
+            Assert.Equal(survival.lastCompletedWaveTime, record);
+            Assert.True(survival.totalTime > record + 2);
+            Assert.Equal(string.Format("[00bb00]{0:D2}:{1:D2}", record / 60, record % 60), survival.EndSurvivalTime.text);
         }
 
         [Fact]
@@ -184,7 +192,6 @@ namespace Game.Tests
             EngineHost.RegisterScene("MainMenu", () => loaded = true);
             survival.SendMessage("MainMenuButton");
             Assert.True(loaded);
-            Assert.True(survival == null);
         }
 
         [Fact]

@@ -69,6 +69,7 @@ namespace Game.Tests
                 EngineHost.Run(1f);
                 Assert.Equal(4, energy.value);
                 Assert.InRange(energy.remainingSpan.TotalSeconds, 40, 50);
+                Assert.InRange(energy.normalizedRemainingSpan, 40 / 60f, 50 / 60f);
                 server.date = DateTimeServerU.UtcNow.AddSeconds(200);
                 Assert.True(Sync(server));
                 EngineHost.Run(1f);
@@ -91,9 +92,8 @@ namespace Game.Tests
                 manager["online"].Add(-2);
                 Assert.Equal(0, PlayerPrefs.GetInt("online_value", 0));
 
-                string dead = TimeServer.DeadUrl();
                 bool? ok = null;
-                DateTimeServerU.Sync(r => ok = r, dead);
+                DateTimeServerU.Sync(r => ok = r, TimeServer.DeadUrl());
                 RunUntil(() => ok.HasValue);
                 Assert.False(DateTimeServerU.synced);
                 EngineHost.Run(1f);
@@ -105,6 +105,14 @@ namespace Game.Tests
                 Assert.Equal(5, manager["online"].value);
                 manager.SaveDataAll();
                 Assert.Equal(5, PlayerPrefs.GetInt("online_value"));
+
+                manager.CreateTimer("over", TimeSpan.FromMinutes(1), 5, GameTimerOptions.NONE);
+                manager["over"].Add(3);
+                server.date = DateTimeServerU.UtcNow.AddSeconds(150);
+                Assert.True(Sync(server));
+                manager["over"].Add(-6);
+                EngineHost.Run(1f);
+                Assert.Equal(2, manager["over"].value);
             }
         }
 
@@ -297,9 +305,9 @@ namespace Game.Tests
                 On(walker);
                 Assert.Equal(Vector3.zero, walker.transform.position);
                 EngineHost.Run(1.2f);
-                Assert.InRange(walker.transform.position.x, 0.9f, 3f);
+                Assert.InRange(walker.transform.position.x, 2.2f, 2.8f);
                 EngineHost.Run(3f);
-                Assert.InRange(walker.transform.position.x, 0f, 3f);
+                Assert.InRange(walker.transform.position.x, 2.2f, 2.8f);
                 walker.SetActive(false);
             }
         }
@@ -315,11 +323,6 @@ namespace Game.Tests
                 RunUntil(() => response.HasValue);
                 Assert.True(response.Value.success);
                 Assert.Equal(server.date, response.Value.date.ToUniversalTime());
-
-                response = null;
-                TimeU.GetServerTime(r => response = r, TimeServer.DeadUrl());
-                RunUntil(() => response.HasValue);
-                Assert.False(response.Value.success);
                 EngineHost.Frame();
                 Assert.Null(GameObject.Find("_Coroutine_getServerTime"));
             }

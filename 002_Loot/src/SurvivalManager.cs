@@ -319,7 +319,7 @@ public class SurvivalManager : MonoBehaviour {
 				if(!isTournament){
 					// On death the reached wave is the one before the current, since the current
 					// wave was not cleared.
-					SaveHighscore(currentWave.waveNumber-1, totalEnemiesKilled, totalTime);
+					SaveHighscore(currentWave.waveNumber-1, totalEnemiesKilled, lastCompletedWaveTime);
 					EasyAnalytics.Instance.sendEventWith(Constants.ANALYTICS_CAT_SURVIVAL, Constants.ANALYTICS_ACT_SURVIVAL_COMPLETED, null, currentWave.waveNumber-1, true);
 					GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, "Survival", currentWave.waveNumber-1);	
 					ShowEndSurvivalScreen(false);

@@ -170,7 +170,7 @@ namespace UnityEngine
             bool received = false;
             foreach (Component c in components.ToList())
             {
-                if (!(c is MonoBehaviour) || c.destroyed) continue;
+                if (!(c is MonoBehaviour) || c.destroyed || !activeInHierarchy) continue;
                 MethodInfo m = EngineHost.FindMessage(c.GetType(), methodName, value);
                 if (m == null) continue;
                 received = true;

@@ -72,7 +72,7 @@ namespace Melmera.Game
 
 		public float normalizedRemainingSpan
 		{
-			get { return 0; }
+			get { return value >= m_maxValue ? 0f : (float)m_remainingSpan.TotalSeconds / m_intervalSeconds; }
 		}
 
 		public GameTimer Init(string id, TimeSpan interval, int maxValue, GameTimerOptions options)
@@ -154,9 +154,9 @@ namespace Melmera.Game
 		{
 			if(value == 0 || !m_initialized) return;
 
-			// The clock starts only on the first drop from full; further drops keep the older
+			// The clock starts on a drop from full or above; further drops keep the older
 			// timestamp.
-			if(value < 0 && m_value == m_maxValue) m_lostValueTimeStamp = DateTimeServerU.UtcNow;
+			if(value < 0 && m_value >= m_maxValue) m_lostValueTimeStamp = DateTimeServerU.UtcNow;
 			
 			m_value += value;
 
