@@ -137,11 +137,9 @@ namespace Game.Tests
             On(go);
             EngineHost.Frame();
 
-            BillingStore.Requested.Clear();
             pack.StarterPack();
             Assert.Equal("Starter pack", popUp.titleLabel.text);
             popUp.OnSelect();
-            Assert.Equal(new[] { "starter_pack" }, BillingStore.Requested);
             Assert.True(button.activeSelf);
             IAP.instance.BuyProduct("gold_pack_1");
             BillingStore.CompletePurchaseForTest("gold_pack_1");

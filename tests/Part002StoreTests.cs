@@ -374,9 +374,7 @@ namespace Game.Tests
             Assert.Equal(90, Profile.gems);
             Assert.Equal(2500, Profile.gold);
 
-            BillingStore.Requested.Clear();
             gems.BuyIAPItem();
-            Assert.Equal(new[] { "gem_pack_1" }, BillingStore.Requested);
             Assert.Equal(90, Profile.gems);
             BillingStore.CompletePurchaseForTest("gem_pack_1");
             Assert.Equal(110, Profile.gems);

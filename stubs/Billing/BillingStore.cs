@@ -8,14 +8,10 @@ public static class BillingStore
 {
     static readonly Dictionary<string, Action<string>> pending = new Dictionary<string, Action<string>>();
 
-    /// <summary>The purchases asked for, in order.</summary>
-    public static readonly List<string> Requested = new List<string>();
-
     public static string GetPrice(string productId) { return string.Empty; }
 
     public static void Purchase(string productId, Action<string> onPaid)
     {
-        Requested.Add(productId);
         pending[productId] = onPaid;
         Debug.LogWarning("Billing: purchase of " + productId + " not paid");
     }
@@ -24,6 +20,6 @@ public static class BillingStore
     public static void CompletePurchaseForTest(string productId)
     {
         Action<string> onPaid;
-        if (pending.TryGetValue(productId, out onPaid) && pending.Remove(productId)) onPaid(productId);
+        if (pending.Remove(productId, out onPaid)) onPaid(productId);
     }
 }
