@@ -46,7 +46,7 @@ namespace Game.Tests
         public void InstantChangesTheBaseOnceAndPerSecondTicksEachSecond()
         {
             StatController sc = Player();
-            sc.AddModifier(new StatModifier(StatType.Hp, StatModifierType.Instant, 5, 0));
+            sc.AddModifier(new StatModifier(StatType.Hp, StatModifierType.Instant, 5, 0.05f));
             sc.AddModifier(new StatModifier(StatType.Hp, StatModifierType.AdditivePerSecond, 2, 0));
             EngineHost.Frame(0.1f);
             Assert.Equal(55, sc.GetStatStartingValue(StatType.Hp));

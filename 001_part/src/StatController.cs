@@ -61,6 +61,7 @@ public class StatController : MonoBehaviour
 				// modifier sum.
 				AddStatValue(modifier.StatName, modifier.Amount);
 				modifiers.RemoveAt(modifierIndex);
+				continue;
 			}
 			
 			// Per-second additive
