@@ -253,6 +253,9 @@ namespace Game.Tests
             float[] weights = { 1f, 2f };
             Loot.LootMath.GetDropRate(3, weights);
             Assert.Equal(new[] { 3f, 6f }, weights);
+            // Draws in the same clock tick still roll apart: two draws in a row match about half the time.
+            int[] rolls = Enumerable.Range(0, 4000).Select(i => Loot.LootMath.GetDropRate(1f, 1f)).ToArray();
+            Assert.InRange(Enumerable.Range(1, 3999).Count(i => rolls[i] == rolls[i - 1]), 1800, 2200);
         }
 
         [Fact]

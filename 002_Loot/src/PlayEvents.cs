@@ -10,7 +10,8 @@ public static class PlayEvents
 		BUY,
 		EQUIP,
 		UPGRADE_SUCCESS,
-		NO_GOLD_AVAIABLE
+		NO_GOLD_AVAIABLE,
+		UPGRADE_FAILED
 	}
 
 	public static string ItemEventKey(int itemType, int itemIndex, ushort eventType)

@@ -901,8 +901,9 @@ public class StoreItem : MonoBehaviour
             }
         }
 
-        // The analytics event reports the forge currency and cost when the forge path was charged.
-        ItemCost cost = upgradeCost[itemLevel];
+        // The analytics event reports the forge currency and cost when the forge path was charged,
+        // on a copy, so the level's upgradeCost entry keeps its own price.
+        ItemCost cost = new ItemCost(upgradeCost[itemLevel].cost, upgradeCost[itemLevel].currency);
         if (useForgeUpgrade)
         {
             cost.currency = itemForgeCost.currency;
@@ -947,8 +948,8 @@ public class StoreItem : MonoBehaviour
             return UPGRADE_RETURN.SUCCESS;
         }
 
-		// A failed roll still costs the charge and reports UPGRADE_SUCCESS.
-		PlayEvents.IncrementItemEvent((int)type, GetItemIndex(itemID), (ushort)PlayEvents.ITEM_EVENT_TYPE.UPGRADE_SUCCESS, 1);
+		// A failed roll still costs the charge and reports UPGRADE_FAILED.
+		PlayEvents.IncrementItemEvent((int)type, GetItemIndex(itemID), (ushort)PlayEvents.ITEM_EVENT_TYPE.UPGRADE_FAILED, 1);
 		
 		return UPGRADE_RETURN.FAILED_BY_RANDOM;
 	}

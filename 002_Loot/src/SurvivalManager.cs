@@ -182,12 +182,14 @@ public class SurvivalManager : MonoBehaviour {
 		PreloadEnemies();
 		PreloadBoss();
 	
-		//Analytics
-		if (Constants.gameMode == Constants.GAME_MODE.SURVIVAL) {
-			EasyAnalytics.Instance.sendEventWith(Constants.ANALYTICS_CAT_SURVIVAL, Constants.ANALYTICS_ACT_SURVIVAL_STARTED, null, 1, true);
-		}
+		//Analytics, on the run's first wave only
+		if (currentWaveIndex == (isTournament ? Constants.TOURNAMENT_STARTING_WAVE : Constants.SURVIVAL_STARTING_WAVE)) {
+			if (Constants.gameMode == Constants.GAME_MODE.SURVIVAL) {
+				EasyAnalytics.Instance.sendEventWith(Constants.ANALYTICS_CAT_SURVIVAL, Constants.ANALYTICS_ACT_SURVIVAL_STARTED, null, 1, true);
+			}
 
-		GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, "Survival");
+			GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, "Survival");
+		}
 		
 		GameObject.Find("Tutorial").SendMessage("ShowTutorial", 1);
 

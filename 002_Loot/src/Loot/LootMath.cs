@@ -10,6 +10,9 @@ namespace Loot
     {
         //Limitamos usos de la clase para que nadie pueda crear instancias de ella.
         private LootMath() {}
+
+        // Seeds each draw, so draws within one clock tick still roll independently.
+        private static readonly System.Random seedSource = new System.Random();
         
         public static int GetDropRate(params float[] rate)
         {
@@ -29,9 +32,9 @@ namespace Loot
             //Backupeamos la semilla actual.
             UnityEngine.Random.State AuxRandomState = UnityEngine.Random.state;
 
-            // Reseeds from the clock for each draw. The saved state is put back before every
+            // Reseeds for each draw. The saved state is put back before every
             // return, so other users of UnityEngine.Random keep their sequence.
-            UnityEngine.Random.InitState((int)DateTime.UtcNow.Ticks);
+            UnityEngine.Random.InitState(seedSource.Next());
             
             int arrayLength = rate.Length;
             
