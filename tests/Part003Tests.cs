@@ -39,7 +39,9 @@ namespace Game.Tests
             attackGO.SendMessage("OnPress", false);
             Assert.Equal(STATE.ATTACK, pc.state);
             Assert.True(pc.myAnimation.IsPlaying(Globals.ANIM_ATTACK1));
-            EngineHost.Run(0.3f);
+            EngineHost.Run(0.15f);
+            pc.AttackButton();
+            EngineHost.Run(0.15f);
             Assert.NotEqual(STATE.ATTACK, pc.state);
 
             player.GetComponent<PhotonView>().RPC("TakeDamage", PhotonTargets.All, 30f, false);

@@ -196,7 +196,8 @@ public class PlayerControllerMP : Photon.MonoBehaviour {
 	}
 
 	public virtual void AttackButton () {
-		ChangeState(STATE.ATTACK);
+		// A press during a combo is queued by Attack, which reads the button itself.
+		if(state != STATE.ATTACK) ChangeState(STATE.ATTACK);
 	}
 
 	/// <summary>
