@@ -158,6 +158,7 @@ namespace Melmera
             if (String.IsNullOrEmpty(sceneName))
             {
                 m_targetSceneIndex = sceneIndex;
+                m_targetSceneName = null;
             }
             else
             {

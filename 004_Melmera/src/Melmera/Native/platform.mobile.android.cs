@@ -37,9 +37,9 @@ namespace Melmera.Native
 			AndroidJavaObject pk = null;
 
 			if(!Application.isEditor) {
-				pk = new AndroidJavaClass("com.unity3d.player.UnityPlayer")
-					.GetStatic<AndroidJavaObject>("currentActivity")
-					.Call<AndroidJavaObject>("getPackageManager");
+				using(AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+				using(AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+					pk = activity.Call<AndroidJavaObject>("getPackageManager");
 			}
 
 			return pk;
