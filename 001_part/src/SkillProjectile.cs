@@ -131,7 +131,7 @@ public class SkillProjectile : Skill
 			if (causesAreaDamageOnHit) {
 				// Area damage is delegated to hitAuxSkill, which must be assigned when
 				// causesAreaDamageOnHit is set.
-				hitAuxSkill.DoSkill(base.gameObject, base.transform.position, base.transform.rotation);
+				hitAuxSkill.DoSkill(gameObject, transform.position, transform.rotation);
 				DisableProjectile();
 			} else { 
 				StartCoroutine(OnSkillHit(other));

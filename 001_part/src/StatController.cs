@@ -264,7 +264,7 @@ public class StatController : MonoBehaviour
 
 			case StatClampType.Round:
 				// Mathf.Round sends halves to the even number: 2.5 -> 2, 3.5 -> 4.
-				return (float)Mathf.Round(baseValue);
+				return Mathf.Round(baseValue);
 		}
 		return baseValue;
 	}
