@@ -6,7 +6,7 @@ using GameAnalyticsSDK;
 public class MainMenu : MonoBehaviour {
 
     // Use this for initialization
-    System.Collections.IEnumerator Start () {
+    IEnumerator Start () {
 
 		// If the notifications pref is anything but 1, wait one frame first.
 		if(PlayerPrefs.GetInt("NOTIFICATIONS_ON",1) != 1){
@@ -37,7 +37,7 @@ public class MainMenu : MonoBehaviour {
             // Gold is credited right away, whether or not the popup is dismissed. The same amount
             // goes to the popup, the profile and analytics.
             Profile.AddGold(gold);
-            GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, ItemCost.CURRENCY_TYPE.GOLD.ToString(), gold, "DailyBonus", "Gold");
+            GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, ItemCost.CURRENCY_TYPE.GOLD.ToString(), gold, "DailyBonus", "Gold");
         }
 
 

@@ -76,7 +76,7 @@ public class QuestsManager : MonoBehaviour
 		// before the popup shows.
 		var reward = Convert.ToInt32( obj.rewardData );
 		Profile.AddGold( reward);
-		GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, ItemCost.CURRENCY_TYPE.GOLD.ToString(), reward, "Quests", "Gold");
+		GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, ItemCost.CURRENCY_TYPE.GOLD.ToString(), reward, "Quests", "Gold");
 
 		if( debug ) 		print( "event: claimed reward: \n    |_Gold Reward: " + reward );
 		Popup("STR_QUEST_COMPLETE",reward);

@@ -998,7 +998,7 @@ public class StoreItem : MonoBehaviour
 			buffs = itemObject.GetComponent<ItemBuffs>().buffsByLevel;
 			for (int index = 0; index < buffs.Length; index++) {
 
-				string buffName = string.Empty + buffs[index].StatName;
+				string buffName = buffs[index].StatName.ToString();
 				float statAmount = 0f;
 
 				if (itemLevel > 0) {
@@ -1096,7 +1096,7 @@ public class StoreItem : MonoBehaviour
 				label.text = "+" + amount.ToString () + "/sec";
 				label.transform.localPosition = new Vector3 (label.transform.localPosition.x - OFFSET_LABEL_PERSECOND, label.transform.localPosition.y,label.transform.localPosition.z);
 			} else {
-				label.text = string.Empty + amount.ToString () + "/sec";
+				label.text = amount.ToString () + "/sec";
 				label.transform.localPosition = new Vector3 (label.transform.localPosition.x - OFFSET_LABEL_PERSECOND, label.transform.localPosition.y,label.transform.localPosition.z);
 			}
 			break;
@@ -1220,7 +1220,7 @@ public class StoreItem : MonoBehaviour
 		{ 
 			 case State.Available:
 				BuyButtonUnlocked( Constants.STORE_STATE_AVAILABLE);
-				buttonLocString 	= string.Empty + this.itemCost.cost;
+				buttonLocString 	= this.itemCost.cost.ToString();
 				alignLeft			= false;
 				if( coinSprite != null)
 					coinSprite.SetActive(true);
@@ -1237,7 +1237,7 @@ public class StoreItem : MonoBehaviour
 				// Equipped consumables keep showing their price, because they can be bought again.
 				if(this.type == ItemType.Consumable )
 				{
-					buttonLocString 	= string.Empty + this.itemCost.cost;
+					buttonLocString 	= this.itemCost.cost.ToString();
 					alignLeft			= false;
 					if( this.coinSprite != null)
 						this.coinSprite.SetActive(true);

@@ -55,7 +55,7 @@ public class SurvivalManager : MonoBehaviour {
 	private GameObject bossPool;
 	#endregion
 	
-	#region Enemiess
+	#region Enemies
 	public GameObject[] enemies;
 	#endregion
 	
@@ -284,12 +284,12 @@ public class SurvivalManager : MonoBehaviour {
 					if (currentWave.goldPrize > 0) {
 						Profile.AddGold(currentWave.goldPrize, true);
 						totalGoldAwarded += currentWave.goldPrize;
-						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source,ItemCost.CURRENCY_TYPE.GOLD.ToString(), currentWave.goldPrize, "Survival", "Gold");
+						GameAnalytics.NewResourceEvent(GAResourceFlowType.Source,ItemCost.CURRENCY_TYPE.GOLD.ToString(), currentWave.goldPrize, "Survival", "Gold");
 					}
 					if (currentWave.gemPrize > 0) {
 						Profile.AddGem(currentWave.gemPrize, true);
 						totalGemAwarded += currentWave.gemPrize;
-						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, ItemCost.CURRENCY_TYPE.GEM.ToString(), currentWave.gemPrize, "Survival", "Gem");
+						GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, ItemCost.CURRENCY_TYPE.GEM.ToString(), currentWave.gemPrize, "Survival", "Gem");
 					}
 					
 					yield return new WaitForSeconds(4f);
@@ -606,7 +606,7 @@ public class SurvivalManager : MonoBehaviour {
 		}
 		
 		EndSurvivalScreen.SetActive (true);
-		reviveBtnState.SetEnable(remainingRevives>0?true:false);
+		reviveBtnState.SetEnable(remainingRevives>0);
 	}	
 	#endregion
 	
@@ -661,7 +661,7 @@ public class SurvivalManager : MonoBehaviour {
 				EasyAnalytics.Instance.sendEventWith(Constants.ANALYTICS_CAT_SURVIVAL, Constants.ANALYTICS_ACT_SURVIVAL_REVIVED, null, remainingRevives, true);
 			}
 
-			GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink,reviveCost.currency.ToString(), reviveCost.cost, "Survival", "Revive");
+			GameAnalytics.NewResourceEvent(GAResourceFlowType.Sink,reviveCost.currency.ToString(), reviveCost.cost, "Survival", "Revive");
 		}
 	}
 

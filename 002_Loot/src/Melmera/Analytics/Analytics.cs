@@ -7,7 +7,7 @@ namespace Melmera.Analytics
 {
 	public static class Analytics
 	{
-        private static bool m_initizalized;
+        private static bool m_initialized;
         
         /// <summary>
         /// Инициализация Аналитики, должен быть вызван при старте программы
@@ -16,13 +16,13 @@ namespace Melmera.Analytics
         {
             // A second call returns here, so the install check runs at most once per process; the
             // warning appears only in debug mode.
-            if (Analytics.m_initizalized)
+            if (Analytics.m_initialized)
             {
                 if (DebugU.enabled)      Debug.LogWarning("Analytics is already initialized;");
                 return;
             }
 
-            Analytics.m_initizalized = true;
+            Analytics.m_initialized = true;
             Analytics.StartupEvent();
         }
 
@@ -44,7 +44,7 @@ namespace Melmera.Analytics
                 {
                     { "platform",  Application.platform }, 
                     { "bundleID",  Application.identifier },
-                    { "marketPlace",  global::Melmera.Native.AndroidNative.GetInstallerPackageName() },
+                    { "marketPlace",  Melmera.Native.AndroidNative.GetInstallerPackageName() },
                 });
             }
         }
