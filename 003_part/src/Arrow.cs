@@ -67,22 +67,22 @@ public class Arrow : MonoBehaviour {
 			case DamageInfo.ATTACK_TYPE.FIREBALL: 
 				dragonCoreR.SetActiveRecursively(true);
 				
-				((ParticleSystem)dragonCoreR.GetComponent(typeof(ParticleSystem))).Play();
+				dragonCoreR.GetComponent<ParticleSystem>().Play();
 				break;
 			case DamageInfo.ATTACK_TYPE.EARTHBEAM: 
 				dragonCoreG.SetActiveRecursively(true);
 				
-				((ParticleSystem)dragonCoreG.GetComponent(typeof(ParticleSystem))).Play();
+				dragonCoreG.GetComponent<ParticleSystem>().Play();
 				break;
 			case DamageInfo.ATTACK_TYPE.OCEANBALL: 
 				dragonCoreB.SetActiveRecursively(true);
 				
-				((ParticleSystem)dragonCoreB.GetComponent(typeof(ParticleSystem))).Play();
+				dragonCoreB.GetComponent<ParticleSystem>().Play();
 				break;
 			case DamageInfo.ATTACK_TYPE.WINDGALE: 
 				dragonCoreY.SetActiveRecursively(true);
 				
-				((ParticleSystem)dragonCoreY.GetComponent(typeof(ParticleSystem))).Play();
+				dragonCoreY.GetComponent<ParticleSystem>().Play();
 				break;
 			}
 			
@@ -125,45 +125,45 @@ public class Arrow : MonoBehaviour {
 			switch(damageInfo.attackType){
 	
 				case DamageInfo.ATTACK_TYPE.RANGED:
-					((ParticleSystem)core.GetComponent(typeof(ParticleSystem))).Stop();
-					((ParticleSystem)core.GetComponent(typeof(ParticleSystem))).Clear();
+					core.GetComponent<ParticleSystem>().Stop();
+					core.GetComponent<ParticleSystem>().Clear();
 					sparks.SetActiveRecursively(true);
 					
-					((ParticleSystem)sparks.GetComponent(typeof(ParticleSystem))).Play();
+					sparks.GetComponent<ParticleSystem>().Play();
 					yield return new WaitForSeconds(.5f);
-					((ParticleSystem)sparks.GetComponent(typeof(ParticleSystem))).Stop();
+					sparks.GetComponent<ParticleSystem>().Stop();
 				break;
 				case DamageInfo.ATTACK_TYPE.FIREBALL:
-					((ParticleSystem)dragonCoreR.GetComponent(typeof(ParticleSystem))).Stop();
+					dragonCoreR.GetComponent<ParticleSystem>().Stop();
 					dragonSparksR.SetActiveRecursively(true);
 				
-					((ParticleSystem)dragonSparksR.GetComponent(typeof(ParticleSystem))).Play();
+					dragonSparksR.GetComponent<ParticleSystem>().Play();
 				yield return new WaitForSeconds(.5f);
-					((ParticleSystem)dragonSparksR.GetComponent(typeof(ParticleSystem))).Stop();
+					dragonSparksR.GetComponent<ParticleSystem>().Stop();
 				break;
 				case DamageInfo.ATTACK_TYPE.EARTHBEAM:
-					((ParticleSystem)dragonCoreG.GetComponent(typeof(ParticleSystem))).Stop();
+					dragonCoreG.GetComponent<ParticleSystem>().Stop();
 					dragonSparksG.SetActiveRecursively(true);
 				
-					((ParticleSystem)dragonSparksG.GetComponent(typeof(ParticleSystem))).Play();
+					dragonSparksG.GetComponent<ParticleSystem>().Play();
 					yield return new WaitForSeconds(.5f);
-					((ParticleSystem)dragonSparksG.GetComponent(typeof(ParticleSystem))).Stop();
+					dragonSparksG.GetComponent<ParticleSystem>().Stop();
 				break;
 				case DamageInfo.ATTACK_TYPE.OCEANBALL:
-					((ParticleSystem)dragonCoreB.GetComponent(typeof(ParticleSystem))).Stop();
+					dragonCoreB.GetComponent<ParticleSystem>().Stop();
 					dragonSparksB.SetActiveRecursively(true);
 
-					((ParticleSystem)dragonSparksB.GetComponent(typeof(ParticleSystem))).Play();
+					dragonSparksB.GetComponent<ParticleSystem>().Play();
 					yield return new WaitForSeconds(.5f);
-					((ParticleSystem)dragonSparksB.GetComponent(typeof(ParticleSystem))).Stop();
+					dragonSparksB.GetComponent<ParticleSystem>().Stop();
 				break;
 				case DamageInfo.ATTACK_TYPE.WINDGALE:
-					((ParticleSystem)dragonCoreY.GetComponent(typeof(ParticleSystem))).Stop();
+					dragonCoreY.GetComponent<ParticleSystem>().Stop();
 					dragonSparksY.SetActiveRecursively(true);
 
-					((ParticleSystem)dragonSparksY.GetComponent(typeof(ParticleSystem))).Play();
+					dragonSparksY.GetComponent<ParticleSystem>().Play();
 					yield return new WaitForSeconds(.5f);
-					((ParticleSystem)dragonSparksY.GetComponent(typeof(ParticleSystem))).Stop();
+					dragonSparksY.GetComponent<ParticleSystem>().Stop();
 				break;
 			}
 			// Waits for the hit sound to finish before the object is deactivated, since

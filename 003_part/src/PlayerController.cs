@@ -29,7 +29,7 @@ public class PlayerController : PlayerControllerMP
 		}
 
 		ChangeState(STATE.DYING);
-		SurvivalManager survival = (SurvivalManager)FindObjectOfType(typeof(SurvivalManager));
+		SurvivalManager survival = FindObjectOfType<SurvivalManager>();
 		if (survival != null) {
 			survival.SendMessage("PlayerKilled");
 		}

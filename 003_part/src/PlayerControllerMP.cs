@@ -56,7 +56,7 @@ public class PlayerControllerMP : Photon.MonoBehaviour {
 	/// </summary>
 	public virtual void Awake () {
 		myTransform = transform;
-		characterController = (CharacterController)GetComponent(typeof(CharacterController));
+		characterController = GetComponent<CharacterController>();
 		myAnimation.wrapMode = WrapMode.Loop;
 
 		// Multiplies the clip's current speed, so calling this again would compound the modifier.
@@ -70,7 +70,7 @@ public class PlayerControllerMP : Photon.MonoBehaviour {
 		myAnimation[Globals.ANIM_ATTACK3].speed = attackSpeed;
 		myAnimation[Globals.ANIM_ATTACK3].wrapMode = WrapMode.Once;
 		
-		lifeBar = (UISlider)GameObject.Find("PlayerLifeBar").GetComponent(typeof(UISlider));
+		lifeBar = GameObject.Find("PlayerLifeBar").GetComponent<UISlider>();
 	}
 	
 	/// <summary>
@@ -79,7 +79,7 @@ public class PlayerControllerMP : Photon.MonoBehaviour {
 	/// </summary>
 	public virtual void Start (){
 		//Inicializa el boton de ataque
-		attackButton = (UIButtonExtended)GameObject.FindWithTag("AttackButton").GetComponent(typeof(UIButtonExtended));
+		attackButton = GameObject.FindWithTag("AttackButton").GetComponent<UIButtonExtended>();
 
 		for(int i = 0; i < armors.Length; i++)
 			armors[i].SetActive(false);
@@ -107,7 +107,7 @@ public class PlayerControllerMP : Photon.MonoBehaviour {
 		PlayerPrefs.Save();
 
 		weapons[weaponInfo.itemIndex].SetActive(true);
-		activeWeapon = (Weapon)weapons[weaponInfo.itemIndex].GetComponent(typeof(Weapon));
+		activeWeapon = weapons[weaponInfo.itemIndex].GetComponent<Weapon>();
 	}
 	
 	/// <summary>

@@ -19,7 +19,7 @@ public class SwordCollision : MonoBehaviour {
     {
         // Awake needs an object tagged Player, or the next line fails.
         thePlayer = GameObject.FindWithTag("Player");
-        playerController = (PlayerController)thePlayer.GetComponent(typeof(PlayerController));
+        playerController = thePlayer.GetComponent<PlayerController>();
         swordAudio = transform.parent.audio;
     }
 

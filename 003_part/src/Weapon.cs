@@ -23,9 +23,9 @@ public class Weapon : MonoBehaviour {
 	public virtual void Awake (){	
 		thePlayer = GameObject.FindWithTag("Player");
 		
-		playerController = (PlayerController)thePlayer.GetComponent(typeof(PlayerController));
+		playerController = thePlayer.GetComponent<PlayerController>();
 		weaponAudio = transform.parent.audio;
-		statController = (StatController)thePlayer.GetComponent(typeof(StatController));
+		statController = thePlayer.GetComponent<StatController>();
 		enemyHitFX = GameObject.Find("Enemies_HitEffect");
 		warriorCenter = GameObject.Find("SkillEffectTarget").transform;
 	}
@@ -55,7 +55,7 @@ public class Weapon : MonoBehaviour {
 			
 			//Play visual feedback
 			if(pSystem == null){
-				pSystem = (ParticleSystem) enemyHitFX.GetComponentInChildren(typeof(ParticleSystem));
+				pSystem = enemyHitFX.GetComponentInChildren<ParticleSystem>();
 			 }
 			
 			// The effect uses the enemy's horizontal position at the height of the skill effect

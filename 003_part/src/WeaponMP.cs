@@ -26,9 +26,9 @@ public class WeaponMP : Photon.MonoBehaviour {
 	public virtual void Awake (){	
 		thePlayer = GameObject.FindWithTag("Player");
 		
-		playerController = (PlayerController)thePlayer.GetComponent(typeof(PlayerController));
+		playerController = thePlayer.GetComponent<PlayerController>();
 		weaponAudio = transform.parent.audio;
-		statController = (StatController)thePlayer.GetComponent(typeof(StatController));
+		statController = thePlayer.GetComponent<StatController>();
 		enemyHitFX = GameObject.Find("Enemies_HitEffect");
 		warriorCenter = GameObject.Find("SkillEffectTarget").transform;
 	}
@@ -42,12 +42,12 @@ public class WeaponMP : Photon.MonoBehaviour {
 		
 			//Apply damage when fists hit a player and the owner of this view is not the actual player
 			if(other.gameObject.tag == "Player" && 
-				!object.Equals(((PhotonView)other.gameObject.GetComponent(typeof(PhotonView))).owner, photonView.owner)){
+				!object.Equals(other.gameObject.GetComponent<PhotonView>().owner, photonView.owner)){
 				
-				((PhotonView)other.GetComponent(typeof(PhotonView))).RPC("TakeDamage", PhotonTargets.All, 2.5f, true);
+				other.GetComponent<PhotonView>().RPC("TakeDamage", PhotonTargets.All, 2.5f, true);
 				
 				Debug.LogError("(WeaponMP) Has Hit Other: " + other.gameObject.name +
-				", owner: " + ((PhotonView)other.gameObject.GetComponent(typeof(PhotonView))).owner, other.gameObject);
+				", owner: " + other.gameObject.GetComponent<PhotonView>().owner, other.gameObject);
 			}
 		}
 	}
