@@ -317,11 +317,11 @@ namespace Melmera
 
             if (hasTransition)
             {
-                m_transition.PlayBackward(OnTransisionFinish);
+                m_transition.PlayBackward(OnTransitionFinish);
             }
             else
             {
-                OnTransisionFinish();
+                OnTransitionFinish();
             }
 
             // Cleared after the finish callbacks are started, so a later ForceSetTarget or
@@ -342,7 +342,7 @@ namespace Melmera
             m_startTransitionEnded = true;
         }
 
-        private void OnTransisionFinish()
+        private void OnTransitionFinish()
         {
             onFinishTransitionEnd.Fire();
             // Unloads the loader scene, which also destroys this component.

@@ -178,7 +178,7 @@ namespace Melmera.Game
 		public void Set(int value)
 		{
 			// Captured before the reset so the event reports the change in visible value.
-			int last = (this.value);
+			int last = this.value;
 			m_value = value;
 
 			m_lostValueTimeStamp = DateTimeServerU.UtcNow;

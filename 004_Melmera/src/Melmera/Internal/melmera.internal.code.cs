@@ -46,14 +46,14 @@ namespace Melmera.Internal
 	public sealed class MelmeraClass : Attribute
 	{
 		public readonly GeneralClassType type;
-		private Color32? at;
+		private Color32? m_customColor;
 		
 		public MelmeraClass(GeneralClassType type) {
 			this.type = type;
 		}
 		
 		public Color32? customColor { 
-			get { return at; }
+			get { return m_customColor; }
 		}
 		
 		/// <summary>
